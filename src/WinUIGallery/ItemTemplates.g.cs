@@ -1,0 +1,10 @@
+namespace WinUIGallery
+{
+    public sealed partial class ItemTemplates : global::Microsoft.UI.Xaml.ResourceDictionary
+    {
+        public ItemTemplates()
+        {
+            InitializeComponent();
+        }
+    }
+}
