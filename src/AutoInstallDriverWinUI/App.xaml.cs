@@ -1,6 +1,5 @@
 using AutoInstallDriverWinUI.AppSettings;
 using AutoInstallDriverWinUI.Config;
-using AutoInstallDriverWinUI.Enums;
 using AutoInstallDriverWinUI.AlmenexIoc;
 using AutoInstallDriverWinUI.Helpers;
 using AutoInstallDriverWinUI.ViewModels;

@@ -42,7 +42,8 @@ namespace AutoInstallDriverWinUI
         [STAThread]
         static int Main(string[] args)
         {
-
+            // Loads the self-contained Windows App SDK runtime beside the exe before any WinRT call.
+            Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS.NativeMethods.WindowsAppRuntime_EnsureIsLoaded();
             // ComWrappers must be initialized before any WinRT call, including the AppInstance
             // calls in DecideRedirection.
             WinRT.ComWrappersSupport.InitializeComWrappers();

@@ -12,7 +12,6 @@ using Windows.Graphics.Display;
 using System;
 using Microsoft.UI;
 using System.Management;
-using CommunityToolkit.WinUI.Extensions;
 using System.Collections.ObjectModel;
 using AutoInstallDriverWinUI.Config;
 

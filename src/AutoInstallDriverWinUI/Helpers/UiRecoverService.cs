@@ -1,7 +1,7 @@
 /*
  * Restores the window after a graphics driver install: a start call marks the install, a finish
  * call starts a background wait, and once the wait ends the root element's layout is rebuilt and
- * the window is nudged one pixel wider and back on the UI thread. Only DriverType.Graphics moves
+ * the window is nudged one pixel wider and back on the UI thread. Only DriverType.VGA moves
  * the state; other driver types return at once. _state runs DriverInstalling, WaitDisplayStable,
  * UIRecovering, Idle, and a newer finish call cancels a wait that is still running.
  */
@@ -39,12 +39,28 @@ namespace AutoInstallDriverWinUI.Helpers
 
         public void Initialize()
         {
+            // The delegate is kept in a field so that it lives as long as the window calls it.
+            newWndProc = WndProc;
+            oldWndProc = Win32.SetWindowProc(WindowNative.GetWindowHandle(window), newWndProc);
+        }
 
+        /// <summary>
+        /// A display change during a graphics install marks the display as resetting and restarts
+        /// the stability wait; every message goes on to the old window procedure.
+        /// </summary>
+        private IntPtr WndProc(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
+        {
+            if (msg == Win32.WM_DISPLAYCHANGE && _state != UiRecoverState.Idle)
+            {
+                _state = UiRecoverState.DisplayResetting;
+                _lastDisplayChange = DateTime.Now;
+            }
+            return Win32.CallWindowProc(oldWndProc, hWnd, msg, wParam, lParam);
         }
 
         public void OnDriverInstallStarted(DriverType type)
         {
-            if (type != DriverType.Graphics) return;
+            if (type != DriverType.VGA) return;
 
             _state = UiRecoverState.DriverInstalling;
             // With DateTime.MinValue the stability wait sees a gap far over 1.5 s, so unless this
@@ -54,7 +70,7 @@ namespace AutoInstallDriverWinUI.Helpers
 
         public void OnDriverInstallFinished(DriverType type , ILogger logger)
         {
-            if (type != DriverType.Graphics) return;
+            if (type != DriverType.VGA) return;
 
             // From any other state, such as Idle when no start call was seen, the finish call does
             // nothing.

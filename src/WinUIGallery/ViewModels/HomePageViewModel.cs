@@ -20,6 +20,7 @@ using System.Collections.ObjectModel;
 using Windows.ApplicationModel.Core;
 using Windows.ApplicationModel.Preview.Notes;
 using AutoInstallDriverWinUI.Config;
+using AutoInstallDriverWinUI.Define;
 using System.Security.Cryptography;
 using Windows.Media.Protection.PlayReady;
 
@@ -243,12 +244,12 @@ public class HomePageViewModel : ViewModelBase
 
             // The warning is raised only when the build targets Welvolin but the registry
             // manufacturer is something else. The name is compared case-insensitively.
-            if (currManufacturer.Equals("welvolin", StringComparison.CurrentCultureIgnoreCase) == false && config.settings.customizeTarget==(int)CustomizeTarget.Welvolin)
+            if (currManufacturer.Equals("welvolin", StringComparison.CurrentCultureIgnoreCase) == false && config.settings.customizeTarget==(int)Customize.Welvolin)
             {
                 IsBrandWarning = true;
             }
 
-            if (config.settings.customizeTarget == (int)CustomizeTarget.Welvolin)
+            if (config.settings.customizeTarget == (int)Customize.Welvolin)
             {
                 IsShowTitleLogo = true;
             }

@@ -1,0 +1,67 @@
+/*
+ * Installs one entry at a time: the entry itself, then the entries hidden from the list that share its
+ * folder, each through the installer that its install file asks for. Returns when all are done.
+ */
+using AutoInstallDriverWinUI.Abstractions;
+using AutoInstallDriverWinUI.Installers;
+using AutoInstallDriverWinUI.Models;
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace AutoInstallDriverWinUI.Helpers
+{
+    public static class DriverInstallQueue
+    {
+        private static readonly object _installLock = new object();
+
+        public static void InstallDriver(DriverInstallInfo info, ObservableCollection<DriverInfo> allInfos)
+        {
+            lock (_installLock)
+            {
+                ILogger logger = new NLogLogger();
+                DriverInfo driver = info.Driver;
+                var hiddenInfos = allInfos.Where(d => !string.IsNullOrEmpty(d.IsVisibility) && d.IsVisibility != "1" && d.DirName == driver.DirName).ToList();
+                int steps = hiddenInfos.Count + 1;
+
+                bool success = Install(driver, logger);
+                info.OnProgress?.Invoke(100.0 / steps);
+                for (int i = 0; i < hiddenInfos.Count; i++)
+                {
+                    Install(hiddenInfos[i], logger);
+                    info.OnProgress?.Invoke(100.0 * (i + 2) / steps);
+                }
+
+                string version = CommonHelper.CheckDriverVersion(driver);
+                if (!string.IsNullOrEmpty(version))
+                {
+                    driver.Version = version;
+                }
+                info.CallBack?.Invoke(success, driver);
+            }
+        }
+
+        /// <summary>
+        /// An unsupported install file or an installer's exception is a logged failure.
+        /// </summary>
+        private static bool Install(DriverInfo driver, ILogger logger)
+        {
+            try
+            {
+                IInstaller installer = InstallerFactory.CreateInstaller(driver);
+                if (installer == null)
+                {
+                    logger.Fatal("Unsupported install file: " + driver.InstallFile);
+                    return false;
+                }
+                logger.Info("Install start: " + driver.DirName);
+                return installer.Install(driver, logger);
+            }
+            catch (Exception ex)
+            {
+                logger.Fatal(ex);
+                return false;
+            }
+        }
+    }
+}
