@@ -1,4 +1,6 @@
 using AutoInstallDriverWinUI.AlmenexIoc;
+using AutoInstallDriverWinUI.AppSettings;
+using AutoInstallDriverWinUI.Config;
 using AutoInstallDriverWinUI.Helpers;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
@@ -51,6 +53,41 @@ namespace AutoInstallDriverWinUI.Tests
             Ioc.Default.GetRequiredService<IBackgroundService>().BackgroundChanged += (s, path) => background = path;
             Ioc.Default.GetRequiredService<IBackgroundService>().SetBackground("Backgrounds/Background_PurpleFlower.png");
             Assert.Equal("Backgrounds/Background_PurpleFlower.png", background);
+        }
+
+        [Fact]
+        public void HeaderFallsBackWhereRegistryAndWmiAreMissing()
+        {
+            var vm = new HomePageViewModel();
+
+            Assert.Equal(Environment.MachineName, vm.PCName);
+            Assert.Equal("Windows 11", vm.WindowsProductName);
+            Assert.Equal("", vm.SerialNumber);
+            Assert.Equal("1.0.0.0", vm.AppVersion);
+            // appsettings.json targets Standard, not Welvolin.
+            Assert.False(vm.IsBrandWarning);
+            Assert.False(vm.IsShowTitleLogo);
+        }
+
+        [Fact]
+        public void SettingsKeepTheirRules()
+        {
+            var config = AppConfig.CreateInstance();
+            Assert.Equal(1, config.settings.customizeTarget);
+            config.AddRegistryMessage("Model", "X1");
+            Assert.Null(config.GetRegistryMessage("Model"));
+            config.SetRegistryMessage(new Dictionary<string, object> { ["Model"] = "X2" });
+            config.SetRegistryMessage(new Dictionary<string, object> { ["Model"] = "X3" });
+            config.AddRegistryMessage("Model", "");
+            config.AddRegistryMessage("Bios", "1.02");
+            Assert.Equal("X2", config.GetRegistryMessage("Model"));
+            Assert.Equal("1.02", config.GetRegistryMessage("Bios"));
+
+            AppSetting.InitRadarDataDict();
+            AppSetting.IsFanBoostOn = true;
+            Assert.Equal(Tuple.Create(0.5, 0.7, 0.5, 1.0, 0.4), AppSetting.GetRadarData("Balance"));
+            AppSetting.IsFanBoostOn = false;
+            Assert.Equal(Tuple.Create(0.5, 0.5, 0.5, 0.5, 0.5), AppSetting.GetRadarData("Unknown"));
         }
 
         [Fact]
