@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading.Tasks;
 
 namespace AutoInstallDriverWinUI.Helpers
@@ -17,7 +16,7 @@ namespace AutoInstallDriverWinUI.Helpers
 
         public static async Task<Dictionary<string, string>> LoadFromJsonAsync(string path)
         {
-            return JsonConvert.DeserializeObject<Dictionary<string, string>>(await File.ReadAllTextAsync(path));
+            return JsonConvert.DeserializeObject<Dictionary<string, string>>(await CommonHelper.ReadTextFromFile(path));
         }
     }
 }
