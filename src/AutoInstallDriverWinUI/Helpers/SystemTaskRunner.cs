@@ -9,6 +9,7 @@ using AutoInstallDriverWinUI.Abstractions;
 using AutoInstallDriverWinUI.Helpers;
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 
 namespace AutoInstallDriverWinUI.Helpers
 {
@@ -126,9 +127,8 @@ namespace AutoInstallDriverWinUI.Helpers
                 // "Could not start" means the task did not run correctly.
                 // Disabled indicates that it will not actually run.
 
-                if (output.Contains("Status: Ready") ||
-                    output.Contains("Status: Could not start") ||
-                    output.Contains("Status: Disabled"))
+                // schtasks pads the label, so any white space may stand between "Status:" and the state.
+                if (Regex.IsMatch(output, @"Status:\s+(Ready|Could not start|Disabled)"))
                 {
                     // The final status listing is logged at Fatal level whichever of the three
                     // states ended the wait.
