@@ -14,21 +14,22 @@ namespace AutoInstallDriverWinUI.Helpers
     public static class DriverInstallQueue
     {
         private static readonly object _installLock = new object();
+        // Made once: each NLogLogger repeats the log folders' purge.
+        private static readonly ILogger _logger = new NLogLogger();
 
         public static void InstallDriver(DriverInstallInfo info, ObservableCollection<DriverInfo> allInfos)
         {
             lock (_installLock)
             {
-                ILogger logger = new NLogLogger();
                 DriverInfo driver = info.Driver;
                 var hiddenInfos = allInfos.Where(d => !string.IsNullOrEmpty(d.IsVisibility) && d.IsVisibility != "1" && d.DirName == driver.DirName).ToList();
                 int steps = hiddenInfos.Count + 1;
 
-                bool success = Install(driver, logger);
+                bool success = Install(driver);
                 info.OnProgress?.Invoke(100.0 / steps);
                 for (int i = 0; i < hiddenInfos.Count; i++)
                 {
-                    Install(hiddenInfos[i], logger);
+                    Install(hiddenInfos[i]);
                     info.OnProgress?.Invoke(100.0 * (i + 2) / steps);
                 }
 
@@ -44,22 +45,22 @@ namespace AutoInstallDriverWinUI.Helpers
         /// <summary>
         /// An unsupported install file or an installer's exception is a logged failure.
         /// </summary>
-        private static bool Install(DriverInfo driver, ILogger logger)
+        private static bool Install(DriverInfo driver)
         {
             try
             {
                 IInstaller installer = InstallerFactory.CreateInstaller(driver);
                 if (installer == null)
                 {
-                    logger.Fatal("Unsupported install file: " + driver.InstallFile);
+                    _logger.Fatal("Unsupported install file: " + driver.InstallFile);
                     return false;
                 }
-                logger.Info("Install start: " + driver.DirName);
-                return installer.Install(driver, logger);
+                _logger.Info("Install start: " + driver.DirName);
+                return installer.Install(driver, _logger);
             }
             catch (Exception ex)
             {
-                logger.Fatal(ex);
+                _logger.Fatal(ex);
                 return false;
             }
         }
