@@ -53,6 +53,14 @@ namespace AutoInstallDriverWinUI.Tests
             Assert.Empty(vm.ApplicationInfos);
             Assert.False(vm.IsEncrypted);
             Assert.Empty(vm.GetDriverInfos("missing.enc.json"));
+
+            // Deactivating before the lists have loaded finds nothing to clear yet.
+            var early = new HomePageViewModel();
+            var loaded = new TaskCompletionSource();
+            early.LoadCompleted += (s, e) => loaded.TrySetResult();
+            early.IsActive = true;
+            early.IsActive = false;
+            await loaded.Task.WaitAsync(SamplePackage.Timeout);
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 /*
  * Fills a grid with small coloured circles that drift and fade forever. Each change of the count,
- * the colour or the control's size throws away every circle and builds a new random set, but
- * nothing is built until the control has loaded. Each circle gets its own storyboard that moves
+ * the colour or the control's size stops and throws away every circle and builds a new random set,
+ * but nothing is built until the control has loaded. Each circle gets its own storyboard that moves
  * its TranslateTransform and fades its opacity.
  */
 using Microsoft.UI.Xaml;
@@ -10,6 +10,7 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Animation;
 using Microsoft.UI.Xaml.Shapes;
 using System;
+using System.Collections.Generic;
 using Windows.Foundation;
 using Windows.UI;
 
@@ -41,6 +42,7 @@ namespace AutoInstallDriverWinUI.FrameControls
         /// markup, build nothing.
         /// </summary>
         private bool _isLoaded = false;
+        private readonly List<Storyboard> _storyboards = new List<Storyboard>();
 
         public AnimationParticles()
         {
@@ -76,7 +78,13 @@ namespace AutoInstallDriverWinUI.FrameControls
             if (!_isLoaded)
                 return;
 
-            // Clearing first means a rebuild replaces the old circles instead of adding to them.
+            // Clearing first means a rebuild replaces the old circles instead of adding to them;
+            // their storyboards repeat forever, so they are stopped first.
+            foreach (var oldStoryboard in _storyboards)
+            {
+                oldStoryboard.Stop();
+            }
+            _storyboards.Clear();
             RootGrid.Children.Clear();
 
             // An explicit Width or Height wins over the actual size; if neither gives a usable
@@ -94,7 +102,7 @@ namespace AutoInstallDriverWinUI.FrameControls
             for (int i = 0; i < ParticlesCount; i++)
             {
                 // Next has an exclusive upper bound, so diameters run from 5 to 9 px and start
-                // points from 5 to one less than the width or height.
+                // points from 5 to one less than the width or height, or 5 when that is smaller.
                 double size = _random.Next(5, 10);
                 var particle = new Ellipse
                 {
@@ -107,8 +115,8 @@ namespace AutoInstallDriverWinUI.FrameControls
                     RenderTransformOrigin = new Point(0f, 0f)
                 };
 
-                var startX = _random.Next(5, (int)width);
-                var startY = _random.Next(5, (int)height);
+                var startX = _random.Next(5, Math.Max(5, (int)width));
+                var startY = _random.Next(5, Math.Max(5, (int)height));
 
                 var transform = new TranslateTransform
                 {
@@ -169,6 +177,7 @@ namespace AutoInstallDriverWinUI.FrameControls
                 storyboard.Children.Add(animY);
                 storyboard.Children.Add(animOpacity);
 
+                _storyboards.Add(storyboard);
                 storyboard.Begin();
             }
         }

@@ -41,11 +41,12 @@ namespace AutoInstallDriverWinUI.PropertyAttachs
                     element.Unloaded += Element_Unloaded;
 
                     // Loaded has already fired for an element that is in the tree when the glow is
-                    // enabled, so the effect is built now. In that case SizeChanged is not
-                    // subscribed until the element loads again.
+                    // enabled, so the effect is built and SizeChanged subscribed now, once.
                     if (element.IsLoaded)
                     {
                         CreateOrUpdateGlowEffect(element);
+                        element.SizeChanged -= Element_SizeChanged;
+                        element.SizeChanged += Element_SizeChanged;
                     }
                 }
                 else
@@ -138,7 +139,7 @@ namespace AutoInstallDriverWinUI.PropertyAttachs
                 "GlowOpacity",
                 typeof(double),
                 typeof(GlowEffect),
-                new PropertyMetadata(1.0)); 
+                new PropertyMetadata(1.0, OnGlowPropertyChanged));
 
         public static double GetGlowOpacity(DependencyObject obj)
         {
@@ -246,13 +247,14 @@ namespace AutoInstallDriverWinUI.PropertyAttachs
             {
                 // 如果已经存在光晕效果，更新属性
                 DropShadow dropShadow = glowVisual.Shadow as DropShadow;
-                // On later calls opacity is not re-applied, and a child visual without a
-                // DropShadow is left as it is, though its size is still updated below.
+                // A child visual without a DropShadow is left as it is, though its size is still
+                // updated below.
                 if (dropShadow != null)
                 {
                     dropShadow.Color = glowColor;
                     dropShadow.BlurRadius = blurRadius;
                     dropShadow.Offset = offset;
+                    dropShadow.Opacity = glowOpacity;
 
                     // 更新遮罩
                     SetDropShadowMask(dropShadow, element, maskMode);
@@ -266,21 +268,24 @@ namespace AutoInstallDriverWinUI.PropertyAttachs
 
 
         /// <summary>
-        /// Chooses the shadow mask for an existing DropShadow. The maskMode argument is always
-        /// overwritten from the element's type: TextBlock, Shape and Image get an alpha mask that
-        /// follows their outline, and every other element gets no mask, so its glow follows its
-        /// rectangular bounds.
+        /// Chooses the shadow mask for an existing DropShadow. A MaskMode set on the element is
+        /// kept; unset, it comes from the element's type: TextBlock, Shape and Image get an alpha
+        /// mask that follows their outline, and every other element gets no mask, so its glow
+        /// follows its rectangular bounds.
         /// </summary>
         private static void SetDropShadowMask(DropShadow shadow, FrameworkElement element, MaskMode maskMode)
         {
-            // 如果是文字和图标，使用Alpha遮罩
-            if (element is TextBlock || element is Shape || element is Image)
+            if (element.ReadLocalValue(MaskModeProperty) == DependencyProperty.UnsetValue)
             {
-                maskMode = MaskMode.Alpha;
-            }
-            else
-            {
-                maskMode = MaskMode.Bounds;
+                // 如果是文字和图标，使用Alpha遮罩
+                if (element is TextBlock || element is Shape || element is Image)
+                {
+                    maskMode = MaskMode.Alpha;
+                }
+                else
+                {
+                    maskMode = MaskMode.Bounds;
+                }
             }
 
             switch (maskMode)

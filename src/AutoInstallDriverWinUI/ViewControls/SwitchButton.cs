@@ -209,6 +209,9 @@ namespace AutoInstallDriverWinUI.ViewControls
                 // 动画完成后更新按钮位置
                 storyboard.Completed += (s, e) =>
                 {
+                    // The storyboard holds its end value until it is stopped, and that value
+                    // would hide the zero offset set below.
+                    storyboard.Stop();
                     // The selection is read when the animation ends, not when it starts, so a fast
                     // second change settles on the latest value.
                     if (IsRightSelected)

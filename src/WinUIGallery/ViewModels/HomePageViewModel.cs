@@ -80,10 +80,11 @@ public class HomePageViewModel : ViewModelBase
         _cancellationTokenSource.Cancel();
         _timer.Dispose();
         _cancellationTokenSource.Dispose();
-        CurrentInfos.Clear();
+        // Both stay null until the lists have loaded.
+        CurrentInfos?.Clear();
         DriverInfos.Clear();
         ApplicationInfos.Clear();
-        tmpCurrentInfos.Clear();
+        tmpCurrentInfos?.Clear();
         base.Messenger.UnregisterAll(this);
         base.OnDeactivated();
     }
@@ -356,15 +357,17 @@ public class HomePageViewModel : ViewModelBase
             string decPath = Path.Combine(_exePath, @"Package\bin", "data.dec.json");
             string pemPath = Path.Combine(_exePath, @"Package\bin", "decrypt.pem");
 
-            IsEncrypted = EncryptedPackage.IsEncryptedJson(encPath);
-            if (!IsEncrypted)
+            // Both lists load at once, so each decides on its own answer, not on the shared field.
+            bool isEncrypted = EncryptedPackage.IsEncryptedJson(encPath);
+            IsEncrypted = isEncrypted;
+            if (!isEncrypted)
             {
                 return driverinfos;
             }
 
             driverinfos = (Json.ToObject<ObservableCollection<DriverInfo>>(EncryptedPackage.DecryptJsonFile(encPath, decPath, pemPath)))!;
 
-            _logger.Info("IsEncrypted : " + IsEncrypted);
+            _logger.Info("IsEncrypted : " + isEncrypted);
 
         }
         catch (Exception e)
