@@ -217,7 +217,7 @@ namespace AutoInstallDriverWinUI.AppSettings
 
             // Add throws if the key was added by another call between the check above and this
             // line.
-            Languages.Add(CurrentLanguage, keyValues);
+            Languages.Add(lan, keyValues);
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace AutoInstallDriverWinUI.Installers
         /// </summary>
         private bool RunProcess(DriverInfo driver, string exe, string args, ILogger logger)
         {
-            Process proc = new Process();
+            using Process proc = new Process();
             proc.StartInfo.FileName = exe;
             proc.StartInfo.Arguments = args;
             proc.StartInfo.UseShellExecute = false;

@@ -30,7 +30,7 @@ namespace AutoInstallDriverWinUI.Installers
             {
                 logger.Info("Running BAT: " + batPath);
 
-                Process proc = new Process();
+                using Process proc = new Process();
                 proc.StartInfo.FileName = "cmd.exe";
                 // Quoting the path keeps paths that contain spaces as one argument.
                 proc.StartInfo.Arguments = "/c \"" + batPath + "\"";

@@ -26,7 +26,7 @@ namespace AutoInstallDriverWinUI.Installers
             {
                 logger.Info("Installing EXE: " + fileName);
 
-                Process proc = new Process();
+                using Process proc = new Process();
                 proc.StartInfo.FileName = fileName;
                 proc.StartInfo.Arguments = args;
                 proc.StartInfo.UseShellExecute = false;

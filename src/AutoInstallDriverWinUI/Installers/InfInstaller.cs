@@ -43,7 +43,7 @@ namespace AutoInstallDriverWinUI.Installers
 
         private bool RunPnpUtil(DriverInfo driver, string inf, ILogger logger)
         {
-            Process proc = new Process();
+            using Process proc = new Process();
             proc.StartInfo.FileName = "pnputil.exe";
             // "-i -a" adds the INF to the driver store and installs it on matching devices.
             proc.StartInfo.Arguments = "-i -a \"" + inf + "\"";

@@ -29,7 +29,7 @@ namespace AutoInstallDriverWinUI.Installers
             {
                 logger.Info("Installing MSI: " + args);
 
-                Process proc = new Process();
+                using Process proc = new Process();
                 proc.StartInfo.FileName = "msiexec.exe";
                 proc.StartInfo.Arguments = args;
                 proc.StartInfo.CreateNoWindow = true;

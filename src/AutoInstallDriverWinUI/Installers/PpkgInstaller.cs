@@ -56,7 +56,7 @@ if ($pkg -and $pkg.NumberOfFailures -eq 0 -and $pkg.LastResult -like '*Success*'
             {
                 logger.Info("Running PPKG command: " + command);
 
-                Process proc = new ();
+                using Process proc = new ();
                 proc.StartInfo.FileName = "powershell.exe";
                 // The script is wrapped in double quotes on the command line. A double quote
                 // inside the script or the path would end the argument early.
@@ -67,10 +67,12 @@ if ($pkg -and $pkg.NumberOfFailures -eq 0 -and $pkg.LastResult -like '*Success*'
                 proc.StartInfo.RedirectStandardError = true;
 
                 proc.Start();
-                // Both streams are read to the end before WaitForExit. If the reads came after the
-                // wait, a full pipe buffer could leave both processes waiting on each other.
+                // Both streams are read to the end before WaitForExit, standard error in the
+                // background, so a full buffer on either pipe cannot leave both processes waiting on
+                // each other.
+                var errorTask = proc.StandardError.ReadToEndAsync();
                 string output = proc.StandardOutput.ReadToEnd();
-                string error = proc.StandardError.ReadToEnd();
+                string error = errorTask.Result;
                 proc.WaitForExit();
 
                 if (!string.IsNullOrWhiteSpace(output))
