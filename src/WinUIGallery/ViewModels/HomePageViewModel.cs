@@ -148,7 +148,8 @@ public class HomePageViewModel : ViewModelBase
 
         // The driver and application state passes run independently. Each sets its own done flag
         // and then checks the other's, so the pass that finishes second is the one that clears
-        // IsLoading on the UI thread.
+        // IsLoading on the UI thread. The barrier keeps each flag's write ahead of the other's read,
+        // so two passes that end together cannot both miss each other.
         _ = Task.Run(async () =>
         {
             await Parallel.ForEachAsync(DriverInfos, new ParallelOptions { MaxDegreeOfParallelism = Math.Max(2, Environment.ProcessorCount) }, async (item, token) =>
@@ -156,6 +157,7 @@ public class HomePageViewModel : ViewModelBase
                 ApplyInstallStateAsync(item);
             });
             _isDriversLoaded = true;
+            Thread.MemoryBarrier();
             if (_isAppsLoaded)
             {
                 UIHelper.BeginInvokeOnUI(() =>
@@ -172,6 +174,7 @@ public class HomePageViewModel : ViewModelBase
                 ApplyInstallStateAsync(item);
             });
             _isAppsLoaded = true;
+            Thread.MemoryBarrier();
             if (_isDriversLoaded)
             {
                 UIHelper.BeginInvokeOnUI(() =>
