@@ -89,11 +89,11 @@ namespace AutoInstallDriverWinUI
             // Assets, replaced by the OEM folder that matches customizeTarget.
             var exeDir = AppContext.BaseDirectory;
             iconPath = Path.Combine(exeDir, "Assets/Tiles/Controlcenter.ico");
-            if (config.settings.customizeTarget == (int)Customize.STD_GX)
+            if (config.settings.customizeTarget == Customize.STD_GX)
             {
                 iconPath = Path.Combine(exeDir, "OEM", "STD_GX", "Tiles", "Controlcenter.ico");
             }
-            else if (config.settings.customizeTarget == (int)Customize.Welvolin_GX)
+            else if (config.settings.customizeTarget == Customize.Welvolin_GX)
             {
 
                 iconPath = Path.Combine(exeDir, "OEM", "Welvolin_GX", "Tiles", "Controlcenter.ico");

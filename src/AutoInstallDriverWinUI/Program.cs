@@ -70,7 +70,6 @@ namespace AutoInstallDriverWinUI
             bool isRedirect = false;
             var currentInstance = AppInstance.GetCurrent();
             var activatedEventArgs = currentInstance.GetActivatedEventArgs();
-            var activationKind = activatedEventArgs.Kind;
 
 
             // Find the app's existing key instance, or register this instance if it's the first time.
@@ -122,7 +121,6 @@ namespace AutoInstallDriverWinUI
 
         private static void OnActivated(object sender, AppActivationArguments args)
         {
-            var activationKind = args.Kind;
             // A redirect that arrives before OnLaunched has created the window is ignored.
             if (App.startupWindow != null)
             {

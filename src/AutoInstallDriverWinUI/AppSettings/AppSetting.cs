@@ -14,6 +14,7 @@ using Microsoft.UI;
 using System.Management;
 using System.Collections.ObjectModel;
 using AutoInstallDriverWinUI.Config;
+using AutoInstallDriverWinUI.Define;
 
 namespace AutoInstallDriverWinUI.AppSettings
 {
@@ -169,11 +170,11 @@ namespace AutoInstallDriverWinUI.AppSettings
                 string jsonFilePath = Path.Combine(AppContext.BaseDirectory, "Strings_Json", $"{lan}.json");
                 // customizeTarget 55 and 56 switch to brand-specific text folders; any other
                 // value, or no CustomSettings section, uses the base folder.
-                if (config.settings?.customizeTarget == 55)
+                if (config.settings?.customizeTarget == Customize.STD_GX)
                 {
                     jsonFilePath = Path.Combine(AppContext.BaseDirectory, "OEM", "STD_GX", "Strings_Json", $"{lan}.json");
                 }
-                else if (config.settings?.customizeTarget == 56)
+                else if (config.settings?.customizeTarget == Customize.Welvolin_GX)
                 {
                     jsonFilePath = Path.Combine(AppContext.BaseDirectory, "OEM", "Welvolin_GX", "Strings_Json", $"{lan}.json");
                 }
@@ -193,7 +194,6 @@ namespace AutoInstallDriverWinUI.AppSettings
             {
                 // Every language's .resw is read from the "en" folder, named by the language code.
                 var reswFilePath = Path.Combine(AppContext.BaseDirectory, "Strings", "en", $"{lan}.resw");
-                Dictionary<string, string> tmpKeyValues = new Dictionary<string, string>();
                 // 使用LINQ to XML查询data元素
                 XDocument doc = XDocument.Load(reswFilePath);
 

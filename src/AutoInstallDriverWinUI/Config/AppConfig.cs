@@ -27,12 +27,11 @@ namespace AutoInstallDriverWinUI.Config
         Dictionary<string, object> registryValue = new Dictionary<string, object>();
 
         /// <summary>
-        /// publisherName is lowercased here but not used to pick a file.
+        /// publisherName is not used to pick a file.
         /// </summary>
         private AppConfig(string publisherName)
         {
             var basedir = AppContext.BaseDirectory;
-            var platform = publisherName.ToLowerInvariant();
 
             var configurationBuilder = new ConfigurationBuilder()
                 .SetBasePath(basedir)
@@ -53,11 +52,6 @@ namespace AutoInstallDriverWinUI.Config
         /// <returns></returns>
         private T GetSection<T>(string key)
         {
-            string allProviderStr = null;
-            foreach (var temp in _configurationRoot.Providers)
-            {
-                allProviderStr += $"{temp.ToString()}\n";
-            }
             return _configurationRoot.GetSection(key).Get<T>();
         }
 

@@ -346,12 +346,10 @@ namespace AutoInstallDriverWinUI.PropertyAttachs
             if (glowVisual != null && element != null)
             {
                 // 适应元素大小
-                FrameworkElement frameworkElement = element as FrameworkElement;
-                
                 // ActualWidth and ActualHeight are doubles and the sprite takes floats, so a 120.5
                 // x 40 element gives a sprite of 120.5f x 40f. Before layout both are 0, which
                 // gives an empty glow until SizeChanged fires.
-                glowVisual.Size = new Vector2((float)frameworkElement.ActualWidth, (float)frameworkElement.ActualHeight);
+                glowVisual.Size = new Vector2((float)element.ActualWidth, (float)element.ActualHeight);
             }
         }
 

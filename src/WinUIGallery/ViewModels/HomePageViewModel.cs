@@ -248,12 +248,12 @@ public class HomePageViewModel : ViewModelBase
 
             // The warning is raised only when the build targets Welvolin but the registry
             // manufacturer is something else. The name is compared case-insensitively.
-            if (currManufacturer.Equals("welvolin", StringComparison.CurrentCultureIgnoreCase) == false && config.settings.customizeTarget==(int)Customize.Welvolin)
+            if (currManufacturer.Equals("welvolin", StringComparison.CurrentCultureIgnoreCase) == false && config.settings.customizeTarget==Customize.Welvolin)
             {
                 IsBrandWarning = true;
             }
 
-            if (config.settings.customizeTarget == (int)Customize.Welvolin)
+            if (config.settings.customizeTarget == Customize.Welvolin)
             {
                 IsShowTitleLogo = true;
             }
@@ -292,7 +292,7 @@ public class HomePageViewModel : ViewModelBase
         using var searcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
         foreach (var os in searcher.Get())
         {
-            return ((ManagementObject)os)["Caption"]?.ToString().Replace("Microsoft ", "");
+            return os["Caption"]?.ToString().Replace("Microsoft ", "");
         }
         return null;
     }
