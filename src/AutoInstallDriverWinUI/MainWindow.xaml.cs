@@ -19,12 +19,11 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using WinUIGallery.ViewModels;
 using Process = System.Diagnostics.Process;
-using UIContent = Microsoft.UI.Xaml.Controls.Primitives.ComponentResourceLocation;
 
 namespace AutoInstallDriverWinUI
 {
     /// <summary>
-    /// window Main WindowW
+    /// Main window
     /// </summary>
     public sealed partial class MainWindow : Window
     {
@@ -206,8 +205,8 @@ namespace AutoInstallDriverWinUI
                     XamlRoot = rootFrame.XamlRoot
                 };
 
-                diaPrompt.PrimaryButtonClick += QuiryBoxDialog_PrimaryButtonClick;
-                diaPrompt.SecondaryButtonClick += QuiryBoxDialog_SecondButtonClick;
+                diaPrompt.PrimaryButtonClick += QueryBoxDialog_PrimaryButtonClick;
+                diaPrompt.SecondaryButtonClick += QueryBoxDialog_SecondaryButtonClick;
                 await diaPrompt.ShowAsync();
             }
             else
@@ -219,12 +218,12 @@ namespace AutoInstallDriverWinUI
 
         }
 
-        private void QuiryBoxDialog_SecondButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
+        private void QueryBoxDialog_SecondaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
         {
 
         }
 
-        private void QuiryBoxDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
+        private void QueryBoxDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
         {
             this.Close();
         }

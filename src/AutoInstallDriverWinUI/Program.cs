@@ -114,9 +114,9 @@ namespace AutoInstallDriverWinUI
                new IntPtr[] { redirectEventHandle },
                out uint handleIndex);
             // After the redirect, the first process's main window is brought to the front.
-            var processById = Process.GetProcessById((Int32)(keyInstance.ProcessId));
-            var thisProcessMainWindowHandle = processById.MainWindowHandle;
-            SetForegroundWindow(thisProcessMainWindowHandle);
+            var keyProcess = Process.GetProcessById((Int32)(keyInstance.ProcessId));
+            var mainWindowHandle = keyProcess.MainWindowHandle;
+            SetForegroundWindow(mainWindowHandle);
         }
 
         private static void OnActivated(object sender, AppActivationArguments args)
@@ -124,13 +124,13 @@ namespace AutoInstallDriverWinUI
             // A redirect that arrives before OnLaunched has created the window is ignored.
             if (App.startupWindow != null)
             {
-                var state = AppInstance.FindOrRegisterForKey("MySingleInstanceApp");
-                var keyInstance = Process.GetProcessById((Int32)(state.ProcessId));
-                var thisProcessMainWindowHandle = keyInstance.MainWindowHandle;
+                var keyInstance = AppInstance.FindOrRegisterForKey("MySingleInstanceApp");
+                var keyProcess = Process.GetProcessById((Int32)(keyInstance.ProcessId));
+                var mainWindowHandle = keyProcess.MainWindowHandle;
                 // Restores the window first, because bringing a minimized window to the foreground
                 // would leave it minimized.
-                ShowWindow(keyInstance.MainWindowHandle, SW_RESTORE);
-                SetForegroundWindow(thisProcessMainWindowHandle);
+                ShowWindow(keyProcess.MainWindowHandle, SW_RESTORE);
+                SetForegroundWindow(mainWindowHandle);
 
             }
         }

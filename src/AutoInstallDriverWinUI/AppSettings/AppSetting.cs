@@ -112,8 +112,8 @@ namespace AutoInstallDriverWinUI.AppSettings
         /// <param name="lan"></param>
         public static void SetDefaultLanguage(string lan = "")
         {
-            var driverCulture = System.Globalization.CultureInfo.CurrentUICulture;
-            string currentSystemLanguageName = driverCulture.Name;
+            var uiCulture = System.Globalization.CultureInfo.CurrentUICulture;
+            string currentSystemLanguageName = uiCulture.Name;
             // An explicit language is taken as given, without checking it against
             // SupportLanguages.
             if (!string.IsNullOrEmpty(lan))
@@ -265,12 +265,12 @@ namespace AutoInstallDriverWinUI.AppSettings
             {
                 Tuple<double, double, double, double, double> data = new Tuple<double, double, double, double, double>(0.5, 0.5, 0.5, 0.5, 0.5);
                 // Tuple equality compares items, so a freshly built key finds the stored entry.
-                Tuple<string, bool, bool> tmp = new Tuple<string, bool, bool>(mode, IsLiquidCoolingConnected, IsFanBoostOn);
+                Tuple<string, bool, bool> key = new Tuple<string, bool, bool>(mode, IsLiquidCoolingConnected, IsFanBoostOn);
                 // An unknown mode, or a dictionary not yet filled, returns 0.5 for all five
                 // values.
-                if (RadarDataDict.ContainsKey(tmp))
+                if (RadarDataDict.ContainsKey(key))
                 {
-                    data = RadarDataDict[tmp];
+                    data = RadarDataDict[key];
                 }
 
                 return data;

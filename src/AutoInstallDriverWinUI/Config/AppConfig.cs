@@ -94,10 +94,10 @@ namespace AutoInstallDriverWinUI.Config
         {
             // Missing keys default to true, and that default is saved for later reads.
             bool status = true;
-            var temp = ApplicationData.Current.LocalSettings.Values[key];
-            if (temp != null)
+            var value = ApplicationData.Current.LocalSettings.Values[key];
+            if (value != null)
             {
-                status = Convert.ToBoolean(temp);
+                status = Convert.ToBoolean(value);
             }
             else
             {

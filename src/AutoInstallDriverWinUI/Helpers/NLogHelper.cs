@@ -45,10 +45,10 @@ namespace AutoInstallDriverWinUI.Helpers
                 }
                 else
                 {
-                    var infoDirectoryPath = new DirectoryInfo(Path.Combine(logPath, "Info"));//info file path
-                    if (infoDirectoryPath != null && infoDirectoryPath.Exists)
+                    var infoDirectory = new DirectoryInfo(Path.Combine(logPath, "Info"));//info file path
+                    if (infoDirectory != null && infoDirectory.Exists)
                     {
-                        FileInfo[] files = infoDirectoryPath.GetFiles();
+                        FileInfo[] files = infoDirectory.GetFiles();
                         if (files != null && files.Length > 0)
                         {
                             foreach (FileInfo file in files)
@@ -67,10 +67,10 @@ namespace AutoInstallDriverWinUI.Helpers
                     }
 
                     // Same rule applied to the Fatal subfolder; a missing subfolder is skipped.
-                    var fatalDirectoryPath = new DirectoryInfo(Path.Combine(logPath, "Fatal"));//fail file path
-                    if (fatalDirectoryPath != null && fatalDirectoryPath.Exists)
+                    var fatalDirectory = new DirectoryInfo(Path.Combine(logPath, "Fatal"));//fail file path
+                    if (fatalDirectory != null && fatalDirectory.Exists)
                     {
-                        FileInfo[] files = fatalDirectoryPath.GetFiles();
+                        FileInfo[] files = fatalDirectory.GetFiles();
                         if (files != null && files.Length > 0)
                         {
                             foreach (FileInfo file in files)

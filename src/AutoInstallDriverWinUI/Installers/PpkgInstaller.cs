@@ -29,7 +29,7 @@ namespace AutoInstallDriverWinUI.Installers
             // described above. The result comes from the package's recorded state, not from the
             // cmdlet, whose exceptions are swallowed. The script exits 0 only when the matching
             // package reports no failures and its last result contains "Success".
-            string pps = $@"
+            string script = $@"
 $env:TEMP = 'C:\Windows\Temp'
 $env:TMP  = 'C:\Windows\Temp'
 
@@ -47,7 +47,7 @@ if ($pkg -and $pkg.NumberOfFailures -eq 0 -and $pkg.LastResult -like '*Success*'
     exit 1
 }}
 ";
-            return RunPpkg(driver, pps, logger);
+            return RunPpkg(driver, script, logger);
         }
 
         private bool RunPpkg(DriverInfo driver, string command, ILogger logger)

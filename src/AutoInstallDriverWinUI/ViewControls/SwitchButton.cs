@@ -163,17 +163,17 @@ namespace AutoInstallDriverWinUI.ViewControls
                 // Height is NaN when left unset, and ActualHeight is 0 before layout, so taking
                 // the larger of the two gives the best known height. For a 60-pixel container the
                 // indicator moves by 30.
-                double actualHeight1 = double.IsNaN(_container.Height) ? 0 : _container.Height;
-                double actualHeight2 = double.IsNaN(_container.ActualHeight) ? 0 : _container.ActualHeight;
+                double height = double.IsNaN(_container.Height) ? 0 : _container.Height;
+                double actualHeight = double.IsNaN(_container.ActualHeight) ? 0 : _container.ActualHeight;
                 if (IsRightSelected)
                 {
 
-                    newTransform.Y = Math.Max(actualHeight1, actualHeight2) / 2;
+                    newTransform.Y = Math.Max(height, actualHeight) / 2;
                 }
                 else
                 {
 
-                    newTransform.Y = -Math.Max(actualHeight1, actualHeight2) / 2;
+                    newTransform.Y = -Math.Max(height, actualHeight) / 2;
                 }
 
                 // 创建平滑移动动画

@@ -46,7 +46,7 @@ public class HomePageViewModel : ViewModelBase
     private readonly SemaphoreSlim semaphore = new SemaphoreSlim(1, 1);
     private PeriodicTimer _timer = new(TimeSpan.FromSeconds(2));
     private CancellationTokenSource _cancellationTokenSource = new();
-    private bool _isCanExcute = true;
+    private bool _isCanExecute = true;
     private bool? _isAllSelected = false;
     private ObservableCollection<DriverInfo> _driverInfos = [];
     private ObservableCollection<DriverInfo> _applicationInfos = [];
@@ -234,12 +234,12 @@ public class HomePageViewModel : ViewModelBase
         {
             config = AppConfig.CreateInstance();
             var currManufacturer = CommonHelper.RegistrySystemKeyRead(RegistryHive.LocalMachine, @"\HardwareConfig\current", "SystemManufacturer", "").ToString();
-            var currProduceName = CommonHelper.RegistrySystemKeyRead(RegistryHive.LocalMachine, @"\HardwareConfig\current", "SystemProductName", "").ToString();
-            if (!string.IsNullOrEmpty(currManufacturer) && !string.IsNullOrEmpty(currProduceName))
+            var currProductName = CommonHelper.RegistrySystemKeyRead(RegistryHive.LocalMachine, @"\HardwareConfig\current", "SystemProductName", "").ToString();
+            if (!string.IsNullOrEmpty(currManufacturer) && !string.IsNullOrEmpty(currProductName))
             {
                 // Manufacturer and product are shown on two lines; the machine name is used only
                 // when either value is empty.
-                PCName = currManufacturer + "\r\n" + currProduceName;
+                PCName = currManufacturer + "\r\n" + currProductName;
             }
             else
             {
@@ -355,10 +355,10 @@ public class HomePageViewModel : ViewModelBase
         try
         {
             //Read the content from the json file
-            string _exePath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName);
-            string encPath = Path.Combine(_exePath, @"Package\bin", jsonPath);
-            string decPath = Path.Combine(_exePath, @"Package\bin", "data.dec.json");
-            string pemPath = Path.Combine(_exePath, @"Package\bin", "decrypt.pem");
+            string exeDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName);
+            string encPath = Path.Combine(exeDir, @"Package\bin", jsonPath);
+            string decPath = Path.Combine(exeDir, @"Package\bin", "data.dec.json");
+            string pemPath = Path.Combine(exeDir, @"Package\bin", "decrypt.pem");
 
             // Both lists load at once, so each decides on its own answer, not on the shared field.
             bool isEncrypted = EncryptedPackage.IsEncryptedJson(encPath);
@@ -453,7 +453,7 @@ public class HomePageViewModel : ViewModelBase
         {
             IsAllSelected = false;
         }
-    }, (isOn) => _isCanExcute));
+    }, (isOn) => _isCanExecute));
 
 
     /// <summary>
@@ -467,14 +467,14 @@ public class HomePageViewModel : ViewModelBase
         {
             return;
         }
-        var avaliableItem = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
-        var item1 = avaliableItem.Count;
-        var item2 = avaliableItem.Where(d => d.IsChecked).Count();
-        if (item1 == item2)
+        var availableItems = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
+        var total = availableItems.Count;
+        var checkedCount = availableItems.Where(d => d.IsChecked).Count();
+        if (total == checkedCount)
         {
         IsAllSelected = false;
         }
-    }, () => _isCanExcute));
+    }, () => _isCanExecute));
 
     /// <summary>
     /// Installs the checked entries one at a time, in list order. Every entry is locked from
@@ -511,11 +511,11 @@ public class HomePageViewModel : ViewModelBase
                     if (f.InstallStatus == DriverInstallStatus.InstallWaiting)
                         f.InstallStatus = DriverInstallStatus.NotInstalled;
                 });
-                if (_installCompltedCount > 0)
+                if (_installCompletedCount > 0)
                 {
                     RestartOS?.Invoke(this, null);
                 }
-                _installCompltedCount = 0;
+                _installCompletedCount = 0;
                 IsCanceled = true;
                 IsCanceling = false;
                 break;
@@ -540,24 +540,24 @@ public class HomePageViewModel : ViewModelBase
                     // counter that decides whether a restart is offered.
                     DriverInstallQueue.InstallDriver(new DriverInstallInfo(driver)
                     {
-                        OnProgress = progressValaue =>
+                        OnProgress = progressValue =>
                         {
                             UIHelper.BeginInvokeOnUI(() =>
                             {
-                                driver.InstallProgress = progressValaue;
+                                driver.InstallProgress = progressValue;
                             });
                         },
-                        CallBack = (flag, driveritem) =>
+                        CallBack = (success, driveritem) =>
                         {
                             UIHelper.BeginInvokeOnUI(() =>
                             {
-                                if (flag)
+                                if (success)
                                 {
                                     driver.Version = driveritem.Version;
                                     driver.IsEnable = false;
                                     driver.InstallStatus = DriverInstallStatus.Installed;
                                     driver.InstallAction = DriverInstallAction.None;
-                                    _installCompltedCount++;
+                                    _installCompletedCount++;
                                 }
                                 else
                                 {
@@ -581,11 +581,11 @@ public class HomePageViewModel : ViewModelBase
         IsInstalling = false;
         // Restart is offered only when at least one item installed successfully. The counter is
         // reset so the next run starts from zero.
-        if (_installCompltedCount > 0)
+        if (_installCompletedCount > 0)
         {
             RestartOS?.Invoke(this, null);
         }
-        _installCompltedCount = 0;
+        _installCompletedCount = 0;
         IsCanceling= false;
     }));
 
@@ -630,9 +630,9 @@ public class HomePageViewModel : ViewModelBase
     private void DriverItemChecked(DriverInfo driverInfo)
     {
         driverInfo.IsChecked = true;
-        var avaliableItem = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
-        var total = avaliableItem.Count;
-        var checkedCount = avaliableItem.Count(d => d.IsChecked);
+        var availableItems = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
+        var total = availableItems.Count;
+        var checkedCount = availableItems.Count(d => d.IsChecked);
         if (total == checkedCount)
         {
             IsAllSelected = true;
@@ -651,9 +651,9 @@ public class HomePageViewModel : ViewModelBase
     private void DriverItemUnChecked(DriverInfo driverInfo)
     {
         driverInfo.IsChecked = false;
-        var avaliableItem = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
-        var total = avaliableItem.Count;
-        var checkedCount = avaliableItem.Count(d => d.IsChecked);
+        var availableItems = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
+        var total = availableItems.Count;
+        var checkedCount = availableItems.Count(d => d.IsChecked);
         if (checkedCount == 0)
         {
             IsAllSelected = false;
@@ -681,9 +681,9 @@ public class HomePageViewModel : ViewModelBase
             CurrentInfos = DriverInfos;
             tmpCurrentInfos = tmpDriverInfos;
         }
-        var avaliableItem = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
-        var total = avaliableItem.Count;
-        var checkedCount = avaliableItem.Count(d => d.IsChecked);
+        var availableItems = CurrentInfos.Where(d => d.InstallStatus != DriverInstallStatus.Installed).ToList();
+        var total = availableItems.Count;
+        var checkedCount = availableItems.Count(d => d.IsChecked);
         if (total == checkedCount)
         {
             IsAllSelected = true;
@@ -731,7 +731,7 @@ public class HomePageViewModel : ViewModelBase
     private bool _isAppSelected;
     private ObservableCollection<DriverInfo> _currentInfos;
 
-    private int _installCompltedCount = 0; // 成功安装计数器
+    private int _installCompletedCount = 0; // 成功安装计数器
     private int _aPVersionCheck = 0;
     private string _strDrivers = "Drivers";
     private string _strApplications = "Applications";
